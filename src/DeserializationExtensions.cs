@@ -1,0 +1,14 @@
+using Microsoft.Extensions.DependencyInjection;
+
+namespace MessageHandler.Runtime.AtomicProcessing {
+    public static class DeserializationExtensions {
+        /// <summary>
+        /// Registered as a singleton under its runtime type, so every resolve yields this same
+        /// instance.
+        /// </summary>
+        public static AtomicProcessingPipelineConfiguration DeserializeMessagesWith(this AtomicProcessingPipelineConfiguration configuration, IDeserializeMessages deserializeMessages) {
+            configuration.ServiceCollection.AddSingleton(deserializeMessages);
+            return configuration;
+        }
+    }
+}

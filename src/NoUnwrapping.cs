@@ -1,0 +1,12 @@
+namespace MessageHandler.Runtime.AtomicProcessing;
+
+/// <summary>
+/// Pass-through unwrapper returning the same operation, so body and headers are left as received.
+/// </summary>
+internal class NoUnwrapping : IUnwrapEnvelopes
+{
+    public WrappingOperation Unwrap(WrappingOperation toUnwrap)
+    {
+        return toUnwrap;
+    }
+}

@@ -1,0 +1,12 @@
+using Microsoft.Extensions.DependencyInjection;
+
+namespace MessageHandler.Runtime.AtomicProcessing {
+    public static class UnwrappingExtensions {
+        public static AtomicProcessingPipelineConfiguration UnwrapEnvelopesWith(this AtomicProcessingPipelineConfiguration configuration, IUnwrapEnvelopes unwrapEnvelopes) {
+            // Registered as a singleton under its runtime type, so every resolve yields this same
+            // instance.
+            configuration.ServiceCollection.AddSingleton(unwrapEnvelopes);
+            return configuration;
+        }
+    }
+}
