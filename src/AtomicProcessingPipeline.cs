@@ -13,7 +13,7 @@ namespace MessageHandler.Runtime.AtomicProcessing
 	/// Binds the configured pumps to three compiled section chains: message, audit and recovery.
 	/// Initialize must run before Start, Stop or Invoke.
 	/// </summary>
-	class AtomicProcessingPipeline : IPipeline
+	public class AtomicProcessingPipeline : IPipeline
 	{
 		public string Name { get; }
 		public AtomicProcessingPipelineConfiguration Configuration { get; }

@@ -1,7 +1,7 @@
 using Microsoft.Extensions.DependencyInjection;
 
 namespace MessageHandler.Runtime.AtomicProcessing {
-    public static class DeserializationExtensions {
+    internal static class DeserializationExtensions {
         /// <summary>
         /// Registered as a singleton under its runtime type, so every resolve yields this same
         /// instance.

@@ -5,7 +5,7 @@ namespace MessageHandler.Runtime.AtomicProcessing;
 /// <summary>
 /// Reads the type name from the "What" property inside a top-level "Context" object of a JSON body.
 /// </summary>
-internal class EventSourcedTypeDetection : IDetectMessageTypes
+public class EventSourcedTypeDetection : IDetectMessageTypes
 {
     public Type? DetectType(MessageProcessingContext context, MessageTypeRegistry registry)
     {

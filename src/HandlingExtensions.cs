@@ -3,7 +3,7 @@ using System.Linq;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace MessageHandler.Runtime.AtomicProcessing {
-    public static class HandlingExtensions {
+    internal static class HandlingExtensions {
 
         public static AtomicProcessingPipelineConfiguration HandleMessagesWith<T>(this AtomicProcessingPipelineConfiguration configuration)
             where T : IHandle {

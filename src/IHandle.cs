@@ -1,11 +1,8 @@
-using System.Threading.Tasks;
-
 namespace MessageHandler.Runtime.AtomicProcessing;
 
 /// <summary>
-/// Contravariant, so a handler of a base type can receive derived messages.
+/// Marks a message handler; the messages it handles are given by its IHandle&lt;T&gt; interfaces.
 /// </summary>
-public interface IHandle<in T> : IHandle
+public interface IHandle
 {
-    public Task Handle(T message, IHandlerContext context);
 }

@@ -1,8 +1,10 @@
+using MessageHandler.Runtime.AtomicProcessing.Pipeline.Wrapping;
+
 namespace MessageHandler.Runtime.AtomicProcessing {
     public interface IUnwrapEnvelopes {
         /// <summary>
-        /// Works on the context in place, since it returns nothing.
+        /// Returns the unwrapped body and headers, which replace those on the context.
         /// </summary>
-        void Unwrap(MessageProcessingContext context);
+        WrappingOperation Unwrap(WrappingOperation toUnwrap);
     }
 }

@@ -65,11 +65,11 @@ namespace MessageHandler.Runtime.AtomicProcessing
 				}
 			}
 
-			// CancellationToken is not copied here, so the dispatcher receives the default token.
 			await next.Invoke(new DispatcherInvocationContext
 							{
 								MessagesToDispatch = toDispatch,
 								AtomicContext = context.AtomicContext,
+								CancellationToken = context.CancellationToken,
 							})
 					  .ConfigureAwait(false);
 		}

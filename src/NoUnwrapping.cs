@@ -1,3 +1,5 @@
+using MessageHandler.Runtime.AtomicProcessing.Pipeline.Wrapping;
+
 namespace MessageHandler.Runtime.AtomicProcessing;
 
 /// <summary>

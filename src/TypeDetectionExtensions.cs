@@ -4,7 +4,7 @@ using MessageHandler.Runtime.ConfigurationSettings;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace MessageHandler.Runtime.AtomicProcessing {
-    public static class TypeDetectionExtensions {
+    internal static class TypeDetectionExtensions {
         public static AtomicProcessingPipelineConfiguration DetectTypesWith(this AtomicProcessingPipelineConfiguration configuration, IDetectMessageTypes typeDetection) {
             // Registered as a singleton under its runtime type, so every resolve yields this same
             // instance.

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using MessageHandler.Runtime.AtomicProcessing.Pipeline.Wrapping;
 
 namespace MessageHandler.Runtime.AtomicProcessing;
 

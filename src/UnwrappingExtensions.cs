@@ -1,7 +1,7 @@
 using Microsoft.Extensions.DependencyInjection;
 
 namespace MessageHandler.Runtime.AtomicProcessing {
-    public static class UnwrappingExtensions {
+    internal static class UnwrappingExtensions {
         public static AtomicProcessingPipelineConfiguration UnwrapEnvelopesWith(this AtomicProcessingPipelineConfiguration configuration, IUnwrapEnvelopes unwrapEnvelopes) {
             // Registered as a singleton under its runtime type, so every resolve yields this same
             // instance.

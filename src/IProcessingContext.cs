@@ -1,0 +1,9 @@
+namespace MessageHandler.Runtime
+{
+	/// <summary>
+	/// Marks a context that travels through a pipeline.
+	/// </summary>
+	public interface IProcessingContext
+	{
+	}
+}

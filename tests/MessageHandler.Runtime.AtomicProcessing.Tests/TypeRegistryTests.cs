@@ -1,0 +1,52 @@
+namespace MessageHandler.Runtime.AtomicProcessing.Tests
+{
+	using Xunit;
+
+	public class TypeRegistryTests
+	{
+		[Fact]
+		public void FindTriesFullNameThenSimpleNameThenAssemblyBySimpleNameThenBySubstring()
+		{
+			var registry = new MessageTypeRegistry();
+			registry.RegisterType(typeof(Shipment.Parcel));
+			registry.RegisterAssembly(typeof(Parcel).Assembly);
+
+			Assert.Equal(typeof(Shipment.Parcel), registry.Find(typeof(Shipment.Parcel).FullName));
+			Assert.Equal(typeof(Shipment.Parcel), registry.Find("Parcel"));
+			Assert.Equal(typeof(Crate), registry.Find("Crate"));
+			Assert.Equal(typeof(CrateLabel), registry.Find("TypeRegistryTests+CrateLa"));
+			Assert.Null(registry.Find("NoSuchTypeAnywhere"));
+		}
+
+		[Fact]
+		public async Task UntilCanceledCompletesWhenTheTokenIsCanceled()
+		{
+			using var cts = new CancellationTokenSource();
+			var until = cts.Token.UntilCanceled();
+			Assert.False(until.IsCompleted);
+
+			cts.Cancel();
+
+			await until;
+		}
+
+		public class Parcel
+		{
+		}
+
+		public class Crate
+		{
+		}
+
+		public class CrateLabel
+		{
+		}
+
+		public class Shipment
+		{
+			public class Parcel
+			{
+			}
+		}
+	}
+}
