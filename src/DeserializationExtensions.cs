@@ -6,7 +6,7 @@ namespace MessageHandler.Runtime.AtomicProcessing {
         /// Registered as a singleton under its runtime type, so every resolve yields this same
         /// instance.
         /// </summary>
-        public static AtomicProcessingPipelineConfiguration DeserializeMessagesWith(this AtomicProcessingPipelineConfiguration configuration, IDeserializeMessages deserializeMessages) {
+        public static AtomicProcessingPipelineConfiguration DeserializeMessagesWith(AtomicProcessingPipelineConfiguration configuration, IDeserializeMessages deserializeMessages) {
             configuration.ServiceCollection.AddSingleton(deserializeMessages);
             return configuration;
         }

@@ -22,7 +22,8 @@ public class EventSourcedTypeDetection : IDetectMessageTypes
             if (contextNode.Value.ValueKind == JsonValueKind.Object)
             {
                 // GetString throws if "What" is present but not a string or null.
-                messageName = contextNode.Value.EnumerateObject().ToList().FirstOrDefault(p => p.Name == "What").Value.GetString();
+                var what = contextNode.Value.EnumerateObject().ToList().FirstOrDefault(p => p.Name == "What").Value;
+                messageName = what.ValueKind != JsonValueKind.Undefined ? what.GetString() : null;
             }
         }
         

@@ -5,7 +5,7 @@ using Microsoft.Extensions.DependencyInjection;
 namespace MessageHandler.Runtime.AtomicProcessing {
     internal static class HandlingExtensions {
 
-        public static AtomicProcessingPipelineConfiguration HandleMessagesWith<T>(this AtomicProcessingPipelineConfiguration configuration)
+        public static AtomicProcessingPipelineConfiguration HandleMessagesWith<T>(AtomicProcessingPipelineConfiguration configuration)
             where T : IHandle {
             var runtimeType = typeof(T);
             return HandleMessagesWith(configuration, runtimeType);
@@ -15,7 +15,7 @@ namespace MessageHandler.Runtime.AtomicProcessing {
         /// One transient registration per closed IHandle&lt;&gt; interface, so a type handling two
         /// message types is resolved for both; a type with none registers nothing.
         /// </summary>
-        public static AtomicProcessingPipelineConfiguration HandleMessagesWith(this AtomicProcessingPipelineConfiguration configuration, Type type) {
+        public static AtomicProcessingPipelineConfiguration HandleMessagesWith(AtomicProcessingPipelineConfiguration configuration, Type type) {
 
             var serviceCollection = configuration.ServiceCollection;
             var handleType = typeof(IHandle<>);
@@ -33,7 +33,7 @@ namespace MessageHandler.Runtime.AtomicProcessing {
         /// The same instance serves every handled message type, so it is shared across all
         /// messages.
         /// </summary>
-        public static AtomicProcessingPipelineConfiguration HandleMessagesWith(this AtomicProcessingPipelineConfiguration configuration, IHandle handler) {
+        public static AtomicProcessingPipelineConfiguration HandleMessagesWith(AtomicProcessingPipelineConfiguration configuration, IHandle handler) {
 
             var serviceCollection = configuration.ServiceCollection;
             var handleType = typeof(IHandle<>);

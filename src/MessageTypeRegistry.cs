@@ -40,8 +40,8 @@ public class MessageTypeRegistry
     }
     
     /// <summary>
-    /// Lookup order: exact full name, then simple name among registered types, then each
-    /// non-dynamic assembly by simple name, then by full-name substring.
+    /// Lookup order: exact full name, then simple name among registered types, then the
+    /// non-dynamic assemblies by simple or full name, then by full-name substring.
     /// </summary>
     public Type? Find(string typeName)
     {
@@ -69,15 +69,24 @@ public class MessageTypeRegistry
                 if (assembly.IsDynamic)
                     continue;
                 
-                // Takes the first exported type with that simple name; another type of the same
-                // name elsewhere is never chosen.
-                type = assembly.ExportedTypes.FirstOrDefault(t => t.Name == typeName);
+                // Takes the first exported type with that simple or full name; another type of the
+                // same name elsewhere is never chosen.
+                type = assembly.ExportedTypes.FirstOrDefault(t => t.Name == typeName || t.FullName == typeName);
                 if (type != null)
                 {
                     RegisterType(type);
                     break;
                 }
-
+            }
+        }
+        
+        if (type == null)
+        {
+            foreach (var assembly in _assemblies)
+            {
+                if (assembly.IsDynamic)
+                    continue;
+                
                 // Substring match: a name like "Order" also matches "OrderPlaced", so the first
                 // such exported type wins.
                 type = assembly.ExportedTypes.FirstOrDefault(t => t.FullName!.Contains(typeName));

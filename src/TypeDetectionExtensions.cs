@@ -5,25 +5,25 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace MessageHandler.Runtime.AtomicProcessing {
     internal static class TypeDetectionExtensions {
-        public static AtomicProcessingPipelineConfiguration DetectTypesWith(this AtomicProcessingPipelineConfiguration configuration, IDetectMessageTypes typeDetection) {
+        public static AtomicProcessingPipelineConfiguration DetectTypesWith(AtomicProcessingPipelineConfiguration configuration, IDetectMessageTypes typeDetection) {
             // Registered as a singleton under its runtime type, so every resolve yields this same
             // instance.
             configuration.ServiceCollection.AddSingleton(typeDetection);
             return configuration;
         }
 
-        public static AtomicProcessingPipelineConfiguration DetectType<T>(this AtomicProcessingPipelineConfiguration configuration) {
+        public static AtomicProcessingPipelineConfiguration DetectType<T>(AtomicProcessingPipelineConfiguration configuration) {
             var type = typeof(T);
             return DetectType(configuration, type);
         }
 
-        public static AtomicProcessingPipelineConfiguration DetectType(this AtomicProcessingPipelineConfiguration configuration, Type type) {
+        public static AtomicProcessingPipelineConfiguration DetectType(AtomicProcessingPipelineConfiguration configuration, Type type) {
             // Only recorded in settings here; the types are detected when those settings are read.
             configuration.Settings.GetOrCreate<TypesToRegister>().Add(type);
             return configuration;
         }
 
-        public static AtomicProcessingPipelineConfiguration DetectTypesInAssembly(this AtomicProcessingPipelineConfiguration configuration, Assembly assembly) {
+        public static AtomicProcessingPipelineConfiguration DetectTypesInAssembly(AtomicProcessingPipelineConfiguration configuration, Assembly assembly) {
             // The assembly is only recorded here; scanning happens when the settings are read.
             configuration.Settings.GetOrCreate<AssembliesToRegister>().Add(assembly);
             return configuration;

@@ -2,7 +2,7 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace MessageHandler.Runtime.AtomicProcessing {
     internal static class UnwrappingExtensions {
-        public static AtomicProcessingPipelineConfiguration UnwrapEnvelopesWith(this AtomicProcessingPipelineConfiguration configuration, IUnwrapEnvelopes unwrapEnvelopes) {
+        public static AtomicProcessingPipelineConfiguration UnwrapEnvelopesWith(AtomicProcessingPipelineConfiguration configuration, IUnwrapEnvelopes unwrapEnvelopes) {
             // Registered as a singleton under its runtime type, so every resolve yields this same
             // instance.
             configuration.ServiceCollection.AddSingleton(unwrapEnvelopes);

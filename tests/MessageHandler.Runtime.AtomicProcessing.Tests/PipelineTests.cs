@@ -73,6 +73,7 @@ namespace MessageHandler.Runtime.AtomicProcessing.Tests
 				.DetectTypesWith(new EventSourcedTypeDetection()).DetectType<OrderPlaced>().HandleMessagesWith<OrderHandler>();
 
 			await Invoke(configuration, "ignored", "{\"Context\":{\"What\":\"OrderPlaced\"},\"Id\":\"5\"}");
+			await Invoke(configuration, "ignored", "{\"Context\":{\"Who\":\"OrderPlaced\"},\"Id\":\"6\"}");
 
 			Assert.Equal("5", ((OrderPlaced)Assert.Single(_recorder.Handled).Message).Id);
 		}

@@ -19,6 +19,23 @@ namespace MessageHandler.Runtime.AtomicProcessing.Tests
 		}
 
 		[Fact]
+		public void FindPrefersAnExactNameInAnyAssemblyToASubstring()
+		{
+			var library = typeof(MessageTypeRegistry).Assembly;
+			foreach (var assemblies in new[] { new[] { library, typeof(Pump).Assembly }, new[] { typeof(Pump).Assembly, library } })
+			{
+				var registry = new MessageTypeRegistry();
+				foreach (var assembly in assemblies)
+				{
+					registry.RegisterAssembly(assembly);
+				}
+
+				Assert.Equal(typeof(Pump), registry.Find(typeof(Pump).FullName));
+				Assert.Equal(typeof(Pump), registry.Find("Pump"));
+			}
+		}
+
+		[Fact]
 		public async Task UntilCanceledCompletesWhenTheTokenIsCanceled()
 		{
 			using var cts = new CancellationTokenSource();
@@ -31,6 +48,14 @@ namespace MessageHandler.Runtime.AtomicProcessing.Tests
 		}
 
 		public class Parcel
+		{
+		}
+
+		public class PumpLog
+		{
+		}
+
+		public class Pump
 		{
 		}
 
