@@ -147,9 +147,9 @@ namespace MessageHandler.Runtime.AtomicProcessing
 		/// </summary>
 		public Task Invoke(IProcessingContext context)
 		{
-			if (Entrypoint != null && context is MessageContext messageContext && messageContext is MessageContext receivingContext)
+			if (Entrypoint != null && context is MessageContext messageContext)
 			{
-				return Entrypoint(receivingContext);
+				return Entrypoint(messageContext);
 			}
 
 			throw new InvalidOperationException("Receiving pipeline invoked before initialization");

@@ -22,7 +22,7 @@ public class EventSourcedTypeDetection : IDetectMessageTypes
             if (contextNode.Value.ValueKind == JsonValueKind.Object)
             {
                 // GetString throws if "What" is present but not a string or null.
-                var what = contextNode.Value.EnumerateObject().ToList().FirstOrDefault(p => p.Name == "What").Value;
+                var what = contextNode.Value.EnumerateObject().FirstOrDefault(p => p.Name == "What").Value;
                 messageName = what.ValueKind != JsonValueKind.Undefined ? what.GetString() : null;
             }
         }

@@ -17,8 +17,7 @@ namespace MessageHandler.Runtime.AtomicProcessing
 		public static AtomicProcessingPipelineConfiguration HandleMessagesWith<T>(this AtomicProcessingPipelineConfiguration configuration)
 			where T : IHandle
 		{
-			var type = typeof(T);
-			return HandleMessagesWith(configuration, type);
+			return HandleMessagesWith(configuration, typeof(T));
 		}
 		
 		/// <summary>

@@ -7,8 +7,7 @@ namespace MessageHandler.Runtime.AtomicProcessing {
 
         public static AtomicProcessingPipelineConfiguration HandleMessagesWith<T>(AtomicProcessingPipelineConfiguration configuration)
             where T : IHandle {
-            var runtimeType = typeof(T);
-            return HandleMessagesWith(configuration, runtimeType);
+            return HandleMessagesWith(configuration, typeof(T));
         }
 
         /// <summary>
@@ -19,12 +18,11 @@ namespace MessageHandler.Runtime.AtomicProcessing {
 
             var serviceCollection = configuration.ServiceCollection;
             var handleType = typeof(IHandle<>);
-            var runtimeType = type;
 
-            var handleInterfaces = runtimeType.GetInterfaces().Where(interfaceType => interfaceType.IsAssignableToGenericType(handleType));
+            var handleInterfaces = type.GetInterfaces().Where(interfaceType => interfaceType.IsAssignableToGenericType(handleType));
 
             foreach (var handleInterface in handleInterfaces) 
-                serviceCollection.AddTransient(handleInterface, runtimeType);
+                serviceCollection.AddTransient(handleInterface, type);
 
             return configuration;
         }

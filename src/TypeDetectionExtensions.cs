@@ -13,8 +13,7 @@ namespace MessageHandler.Runtime.AtomicProcessing {
         }
 
         public static AtomicProcessingPipelineConfiguration DetectType<T>(AtomicProcessingPipelineConfiguration configuration) {
-            var type = typeof(T);
-            return DetectType(configuration, type);
+            return DetectType(configuration, typeof(T));
         }
 
         public static AtomicProcessingPipelineConfiguration DetectType(AtomicProcessingPipelineConfiguration configuration, Type type) {
