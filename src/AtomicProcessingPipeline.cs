@@ -47,9 +47,9 @@ namespace MessageHandler.Runtime.AtomicProcessing
 			
 			// Created pumps are appended to PumpsToStart, so they start alongside pumps added
 			// directly. Calling Initialize twice would add them again.
-			foreach (var t in Configuration.PumpsToCreate)
+			foreach (var pumpSettings in Configuration.PumpsToCreate)
 			{
-				Configuration.PumpsToStart.Add(t.Create(Configuration.Settings, container));
+				Configuration.PumpsToStart.Add(pumpSettings.Create(Configuration.Settings, container));
 			}
 
 			// All four callbacks are attached before Start, so no pump begins receiving without

@@ -23,9 +23,9 @@ public class MessageTypeRegistry
             RegisterType(messageType);
         }
         
-        foreach (var assemby in configuration.Settings.GetOrCreate<AssembliesToRegister>())
+        foreach (var assembly in configuration.Settings.GetOrCreate<AssembliesToRegister>())
         {
-            RegisterAssembly(assemby);
+            RegisterAssembly(assembly);
         }
     }
     

@@ -13,9 +13,9 @@ namespace MessageHandler.Runtime.AtomicProcessing
 		public static AtomicProcessingPipelineConfiguration PullMessagesFrom(this AtomicProcessingPipelineConfiguration configuration, Action<MessagePumpSettingsExtensionPoint> pumpSettingsConfiguration)
 		{
 			// The callback runs right away, and its PumpSettings is captured once it returns.
-			var stage = new MessagePumpSettingsExtensionPoint(configuration);
-			pumpSettingsConfiguration(stage);
-			configuration.PumpsToCreate.Add(stage.PumpSettings);
+			var extensionPoint = new MessagePumpSettingsExtensionPoint(configuration);
+			pumpSettingsConfiguration(extensionPoint);
+			configuration.PumpsToCreate.Add(extensionPoint.PumpSettings);
 
 			return configuration;
 		}
