@@ -25,7 +25,7 @@ namespace MessageHandler.Runtime.AtomicProcessing
 		/// </summary>
 		public string Connectionstring { get; set; }
 		/// <summary>
-		/// The shown code never reads this flag; the pump implementation interprets it.
+		/// The library never reads this flag; the pump implementation interprets it.
 		/// </summary>
 		public bool AutoAbandon { get; set; }
 	}
